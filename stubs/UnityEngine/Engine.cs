@@ -65,7 +65,8 @@ namespace UnityEngine
             errorCount = 0;
         }
 
-        internal static IEnumerable<GameObject> Live()
+        /// <summary>Host: the live objects, assets left out.</summary>
+        public static IEnumerable<GameObject> Live()
         {
             return objects.Where(g => !g.asset).ToList();
         }

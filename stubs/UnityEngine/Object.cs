@@ -157,6 +157,11 @@ namespace UnityEngine
             return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         }
 
+        public T[] GetComponents<T>()
+        {
+            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
+        }
+
         public Component GetComponent(Type type)
         {
             return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));

@@ -1,0 +1,137 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The start: does the engine's part. It builds the world, starts the GameManager, then reads
+/// commands from standard input, one a line, until the input ends or the game quits.
+/// </summary>
+public static class Program
+{
+    const float FrameTime = 1f / 60f;
+
+    public static void Main()
+    {
+        World.Start();
+        string line;
+        while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
+        {
+            if (line.Trim().Length > 0)
+            {
+                Console.WriteLine("> " + line.Trim());
+                Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            }
+        }
+    }
+
+    static void Run(string[] words)
+    {
+        float[] numbers = words.Skip(words[0] == "drag" ? 2 : 1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float n) ? n : float.NaN).ToArray();
+        PlayerVehicle player = Find("Vehicle")?.GetComponent<PlayerVehicle>();
+        WheelCollider[] wheels = player == null ? null : new[] { player.FrontLeftWheel, player.FrontRightWheel, player.BackLeftWheel, player.BackRightWheel };
+        int needed = 0;
+        switch (words[0])
+        {
+            case "wait": case "rpm": needed = 1; break;
+            case "drag": needed = 2; break;
+            case "velocity": case "spin": needed = 3; break;
+            case "wheels": needed = 4; break;
+        }
+        if (numbers.Length < needed || numbers.Take(needed).Any(float.IsNaN))
+        {
+            Console.WriteLine(words[0] + " needs " + needed + " numbers");
+            return;
+        }
+        if (new[] { "wheels", "rpm", "velocity", "spin", "enter" }.Contains(words[0]) && player == null)
+        {
+            Console.WriteLine("no vehicle here");
+            return;
+        }
+        GameObject target = null;
+        if (new[] { "click", "press", "release", "drag", "enter" }.Contains(words[0]))
+        {
+            target = words.Length > 1 ? Find(words[1]) : null;
+            if (target == null)
+            {
+                Console.WriteLine("no active object named " + (words.Length > 1 ? words[1] : "(none)"));
+                return;
+            }
+        }
+        switch (words[0])
+        {
+            case "wait":
+                for (int i = 0; i < Mathf.RoundToInt(numbers[0] * 60f) && !Engine.quitRequested; i++)
+                {
+                    Engine.Frame(FrameTime);
+                }
+                break;
+            case "look": Look(); break;
+            case "click": UICamera.Tap(target); break;
+            case "press": UICamera.Press(target, true); break;
+            case "release": UICamera.Press(target, false); break;
+            case "drag": UICamera.Drag(target, new Vector2(numbers[0], numbers[1])); break;
+            case "key": Input.Hold(words.Length > 1 ? words[1] : string.Empty); break;
+            case "keyup": Input.Release(words.Length > 1 ? words[1] : string.Empty); break;
+            case "wheels":
+                for (int i = 0; i < 4; i++)
+                {
+                    wheels[i].isGrounded = numbers[i] != 0f;
+                }
+                break;
+            case "rpm":
+                foreach (WheelCollider wheel in wheels)
+                {
+                    wheel.rpm = numbers[0];
+                }
+                break;
+            case "velocity": player.rigidbody.velocity = new Vector3(numbers[0], numbers[1], numbers[2]); break;
+            case "spin": player.rigidbody.angularVelocity = new Vector3(numbers[0], numbers[1], numbers[2]); break;
+            case "enter": target.SendMessage("OnTriggerEnter", player.collider); break;
+            default: Console.WriteLine("unknown command: " + words[0]); return;
+        }
+        // A tap, a hold or a key reaches the game in a frame of its own, as no player acts faster.
+        if (new[] { "click", "press", "release", "drag", "key", "keyup" }.Contains(words[0]))
+        {
+            Engine.Frame(FrameTime);
+        }
+    }
+
+    static GameObject Find(string name)
+    {
+        return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+    }
+
+    static bool TakesTaps(GameObject go)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        return go.activeInHierarchy && go.GetComponents<Component>().Any(c => new[] { "OnClick", "OnPress", "OnDrag" }.Any(m => c.GetType().GetMethod(m, flags) != null));
+    }
+
+    /// <summary>Prints the screen: state, windows, what takes taps, labels, sprites, and in a
+    /// level the vehicle and the run.</summary>
+    static void Look()
+    {
+        GameManager game = GameManager.Instance;
+        Console.WriteLine("state: " + game.stateManager.GetCurrentState().GetType().Name);
+        GameObject root = GameObject.FindGameObjectWithTag("UIROOT");
+        if (root != null)
+        {
+            Console.WriteLine("windows: " + string.Join(", ", root.transform.Cast<Transform>().Where(t => t.GetComponent<Window>() != null).Select(t => t.name)));
+        }
+        Console.WriteLine("buttons: " + string.Join(", ", Engine.Live().Where(TakesTaps).Select(g => g.name)));
+        Console.WriteLine("labels: " + string.Join(" | ", Engine.Live().Select(g => g.GetComponent<UILabel>())
+            .Where(l => l != null && l.enabled && l.alpha > 0f && l.gameObject.activeInHierarchy && l.text.Length > 0).Select(l => l.text)));
+        Console.WriteLine("sprites: " + string.Join(", ", Engine.Live().Select(g => g.GetComponent<UISprite>())
+            .Where(s => s != null && s.enabled && s.alpha > 0f && s.gameObject.activeInHierarchy).Select(s => s.transform.parent.name + "/" + s.name)));
+        GameObject vehicle = GameObject.FindGameObjectWithTag("VEHICLE");
+        if (vehicle != null)
+        {
+            WheelCollider wheel = vehicle.GetComponent<PlayerVehicle>().FrontLeftWheel;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "vehicle: gear {0}, motor {1:0.0}, brake {2:0.0}, steer {3:0.0}",
+                game.currentGear == 1 ? "reverse" : "forward", wheel.motorTorque, wheel.brakeTorque, wheel.steerAngle));
+            Console.WriteLine("score " + game.score + ", cars crashed " + game.carsCrashed + ", goals passed " + (game.currentGoals + 1) + ", camera view " + game.GetCurrentCameraIndex());
+        }
+    }
+}
