@@ -21,13 +21,15 @@ public static class Program
             if (line.Trim().Length > 0)
             {
                 Console.WriteLine("> " + line.Trim());
-                Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+                Run(line);
             }
         }
     }
 
-    static void Run(string[] words)
+    /// <summary>Carries out one command line.</summary>
+    public static void Run(string line)
     {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         float[] numbers = words.Skip(words[0] == "drag" ? 2 : 1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float n) ? n : float.NaN).ToArray();
         PlayerVehicle player = Find("Vehicle")?.GetComponent<PlayerVehicle>();
         WheelCollider[] wheels = player == null ? null : new[] { player.FrontLeftWheel, player.FrontRightWheel, player.BackLeftWheel, player.BackRightWheel };

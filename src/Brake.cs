@@ -15,6 +15,9 @@ public class Brake : MonoBehaviour {
 			Singleton<GameManager>.Instance.accelerating = true;
 			Singleton<GameManager>.Instance.currentGear = 1;
 			Accelerator.accelerationTimer = 0;
+			Singleton<GameManager>.Instance.breaking = true;
+		}else{
+			Singleton<GameManager>.Instance.breaking = false;
 		}
 
 	}

@@ -211,6 +211,11 @@ public class GameManager : Singleton<GameManager>
         // has finished.
         DestroyImmediate(GameObject.FindGameObjectWithTag("LOADING"));
         Instantiate(prefabs.windowMainMenu);
+        // Every fourth launch, the rate-me popup opens over the main menu.
+        if (PlayerInfo.currentPlay == 4)
+        {
+            Instantiate(prefabs.popUpRateMe);
+        }
         stateManager.PopState();
     }
 

@@ -654,24 +654,26 @@ public class PlayerVehicle : MonoBehaviour
         }
 
         // Set the steer angle for the wheels
+        // The steer buttons and keys and the steering wheel turn left when positive; their angles add up.
+        float steer = GameManager.Instance.steer + GameManager.Instance.acumWheelRotation;
         if (FrontLeftWheel.rpm >= 0.0f)
         {
             float change = Mathf.Clamp(1.0f - Mathf.Clamp01(Mathf.Abs(EngineRPM) / 4600.0f), 0.1f, 1.0f);
-            FrontLeftWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * change * groundFlag1);
-            FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * change * groundFlag2);
+            FrontLeftWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag1);
+            FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag2);
 
 
-            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * change * groundFlag1 * 0.5f;
-            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * change * groundFlag2 * 0.5f;
+            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag1 * 0.5f;
+            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag2 * 0.5f;
         }
         else // Reverse
         {
-            FrontLeftWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * groundFlag1) * 0.5f;
-            FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * groundFlag2) * 0.5f;
+            FrontLeftWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * steer * groundFlag1) * 0.5f;
+            FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * steer * groundFlag2) * 0.5f;
 
 
-            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * groundFlag1 * 0.5f;
-            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * groundFlag2 * 0.5f;
+            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * groundFlag1 * 0.5f;
+            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * groundFlag2 * 0.5f;
         }
 
         // Move center of mass to manipulate inertia/balancing
