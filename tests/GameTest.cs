@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the example does, in a world of its own with its own saved data, and plays
+/// it with the example's commands. No script may throw.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly StringWriter output = new StringWriter();
+    protected readonly string prefs = Path.GetTempFileName();
+
+    protected GameTest()
+    {
+        Console.SetOut(output);
+        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
+    }
+
+    public void Dispose()
+    {
+        File.Delete(prefs);
+        Assert.Equal(0, Engine.errorCount);
+    }
+
+    protected static GameManager Game { get { return GameManager.Instance; } }
+
+    /// <summary>Starts the game anew, with the saved data as it stands.</summary>
+    protected void Launch(params string[] commands)
+    {
+        Engine.Reset();
+        World.Start();
+        Run(commands);
+    }
+
+    protected static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Program.Run(command);
+        }
+    }
+
+    /// <summary>From a first launch, straight into level 1.</summary>
+    protected void PlayLevel1()
+    {
+        Launch("wait 4", "click ButtonStart", "click ButtonAccept", "wait 4");
+    }
+
+    /// <summary>A double roll in the air, and the landing.</summary>
+    protected static void Roll()
+    {
+        Run("press Accelerator", "velocity 0 0 10", "wheels 0 0 0 0", "spin 0 0 6", "wait 2", "spin 0 0 0", "wheels 1 1 1 1", "wait 0.1");
+    }
+
+    protected static GameObject Find(string name)
+    {
+        return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+    }
+
+    protected static string[] Windows()
+    {
+        return GameObject.FindGameObjectWithTag("UIROOT").transform.Cast<Transform>().Where(t => t.GetComponent<Window>() != null).Select(t => t.name).ToArray();
+    }
+
+    protected static string[] Labels()
+    {
+        return Engine.Live().Select(g => g.GetComponent<UILabel>()).Where(l => l != null && l.enabled && l.alpha > 0f && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+    }
+
+    protected static PlayerVehicle Vehicle { get { return Find("Vehicle").GetComponent<PlayerVehicle>(); } }
+
+    protected bool InState(Func<GameStates, State> state)
+    {
+        return Game.stateManager.GetCurrentState() == state(Game.gameStates);
+    }
+}
