@@ -51,6 +51,13 @@ public abstract class GameTest : IDisposable
         Launch("wait 4", "click ButtonStart", "click ButtonAccept", "wait 4");
     }
 
+    /// <summary>With the levels up to unlocked open, into level from the level selection.</summary>
+    protected void PlayLevel(int level, int unlocked)
+    {
+        File.WriteAllText(prefs, "currentUnlockedLevel=" + unlocked + "\n");
+        Launch("wait 4", "click ButtonStart", "click ButtonAccept", "click Level" + level, "wait 4");
+    }
+
     /// <summary>A double roll in the air, and the landing.</summary>
     protected static void Roll()
     {

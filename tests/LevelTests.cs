@@ -68,7 +68,8 @@ public class LevelTests : GameTest
         Assert.Equal(0, Game.currentGoals);
         Assert.True(InState(s => s.victory));
 
-        Launch("wait 4", "click ButtonStart", "click ButtonAccept", "click Level2", "wait 4", "enter Goal1", "wait 0.1");
+        PlayLevel(2, 2);
+        Run("enter Goal1", "wait 0.1");
         Assert.True(InState(s => s.defeat));
         Assert.Equal(new[] { "WindowFailure(Clone)" }, Windows());
         Assert.Equal(2, PlayerInfo.currentUnlockedLevel);
@@ -89,8 +90,7 @@ public class LevelTests : GameTest
     [Fact]
     public void ProgressOnlyRisesAndIsSaved()
     {
-        File.WriteAllText(prefs, "currentUnlockedLevel=3\n");
-        Launch("wait 4", "click ButtonStart", "click ButtonAccept", "click Level1", "wait 4");
+        PlayLevel(1, 3);
         Win();
         Assert.Equal(3, PlayerInfo.currentUnlockedLevel);
         Run("click ButtonBackToMenu", "wait 4", "click Level3", "wait 4");
@@ -102,8 +102,7 @@ public class LevelTests : GameTest
     [Fact]
     public void NextLevelFromIndex21GoesBackToTheMenu()
     {
-        File.WriteAllText(prefs, "currentUnlockedLevel=21\n");
-        Launch("wait 4", "click ButtonStart", "click ButtonAccept", "click Level20", "wait 4");
+        PlayLevel(20, 21);
         Win();
         Assert.Equal(21, Game.currentLevelIndex);
         Run("click ButtonNextLevel", "wait 4");

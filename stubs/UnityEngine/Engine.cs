@@ -164,12 +164,11 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                object waitFor = c.routine.Current;
-                if ((waitFor is WWW && !((WWW)waitFor).isDone) || (waitFor is AsyncOperation && !((AsyncOperation)waitFor).isDone))
+                WWW download = c.routine.Current as WWW;
+                if (download == null || download.isDone)
                 {
-                    continue;
+                    Step(c);
                 }
-                Step(c);
             }
 
             foreach (KeyValuePair<Object, float> d in pendingDestroys.ToList())

@@ -181,8 +181,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public bool CompareTag(string value) { return tag == value; }
-
         /// <summary>Calls the method of that name on every component that has one.</summary>
         public void SendMessage(string methodName, object value = null)
         {
@@ -293,17 +291,9 @@ namespace UnityEngine
             set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
+        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }

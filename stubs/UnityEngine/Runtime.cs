@@ -128,7 +128,6 @@ namespace UnityEngine
     {
         public string text { get; private set; }
         public Texture texture { get; private set; }
-        public string error { get; private set; }
         public bool isDone { get { return true; } }
 
         public WWW(string url)
@@ -136,14 +135,15 @@ namespace UnityEngine
             text = string.Empty;
             Uri uri;
             string root = Environment.GetEnvironmentVariable("WWW_ROOT");
-            if (root == null || !Uri.TryCreate(url, UriKind.Absolute, out uri) || !File.Exists(Path.Combine(root, uri.Host, uri.AbsolutePath.TrimStart('/'))))
+            if (root != null && Uri.TryCreate(url, UriKind.Absolute, out uri))
             {
-                error = "couldn't read " + url;
-                return;
+                string path = Path.Combine(root, uri.Host, uri.AbsolutePath.TrimStart('/'));
+                if (File.Exists(path))
+                {
+                    text = File.ReadAllText(path);
+                    texture = new Texture { name = Path.GetFileName(path) };
+                }
             }
-            string path = Path.Combine(root, uri.Host, uri.AbsolutePath.TrimStart('/'));
-            text = File.ReadAllText(path);
-            texture = new Texture { name = Path.GetFileName(path) };
         }
 
         public void Dispose()
