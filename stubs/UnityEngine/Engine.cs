@@ -4,9 +4,9 @@
 //
 // Host members: RegisterScene(name, builder) registers what a scene holds; Prefab(go) turns an
 // object built in a builder into an asset that gets no messages and outlives scene loads;
-// Frame(seconds) runs one frame; Reset() empties the world and forgets what PlayerPrefs holds in
-// memory, as a restart does. Application.LoadLevel starts the first
-// scene; Input.Hold and Input.Release hold keys.
+// Frame(seconds) runs one frame; Live() lists the live objects; Reset() empties the world and
+// forgets what PlayerPrefs holds in memory, as a restart does. Application.LoadLevel starts the
+// first scene; Input.Hold and Input.Release hold keys.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -132,7 +132,7 @@ namespace UnityEngine
 
             foreach (Behaviour b in Behaviours())
             {
-                if (!b.started)
+                if (!b.started && b.enabled && b.gameObject.activeInHierarchy)
                 {
                     b.started = true;
                     Call(b, "Start", null);
@@ -160,12 +160,8 @@ namespace UnityEngine
 
             foreach (Coroutine c in coroutines.ToList())
             {
-                if (c.startFrame == frameCount || !coroutines.Contains(c))
-                {
-                    continue;
-                }
-                WWW download = c.routine.Current as WWW;
-                if (download == null || download.isDone)
+                // A routine resumes the frame after it yields; a WWW it yields is done already.
+                if (c.startFrame != frameCount && coroutines.Contains(c))
                 {
                     Step(c);
                 }

@@ -128,7 +128,6 @@ namespace UnityEngine
     {
         public string text { get; private set; }
         public Texture texture { get; private set; }
-        public bool isDone { get { return true; } }
 
         public WWW(string url)
         {
