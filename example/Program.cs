@@ -31,7 +31,7 @@ public static class Program
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         float[] numbers = words.Skip(words[0] == "drag" ? 2 : 1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float n) ? n : float.NaN).ToArray();
-        PlayerVehicle player = Find("Vehicle")?.GetComponent<PlayerVehicle>();
+        PlayerVehicle player = GameObject.FindGameObjectWithTag("VEHICLE")?.GetComponent<PlayerVehicle>();
         WheelCollider[] wheels = player == null ? null : new[] { player.FrontLeftWheel, player.FrontRightWheel, player.BackLeftWheel, player.BackRightWheel };
         int needed = 0;
         switch (words[0])
@@ -100,7 +100,8 @@ public static class Program
         }
     }
 
-    static GameObject Find(string name)
+    /// <summary>The live, active object of that name.</summary>
+    public static GameObject Find(string name)
     {
         return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
@@ -111,22 +112,29 @@ public static class Program
         return go.activeInHierarchy && go.GetComponents<Component>().Any(c => new[] { "OnClick", "OnPress", "OnDrag" }.Any(m => c.GetType().GetMethod(m, flags) != null));
     }
 
+    /// <summary>The windows open under the UI root.</summary>
+    public static string[] Windows()
+    {
+        GameObject root = GameObject.FindGameObjectWithTag("UIROOT");
+        return root == null ? new string[0] : root.transform.Cast<Transform>().Where(t => t.GetComponent<Window>() != null).Select(t => t.name).ToArray();
+    }
+
+    /// <summary>The visible widgets of type T.</summary>
+    public static T[] Visible<T>() where T : UIWidget
+    {
+        return Engine.Live().Select(g => g.GetComponent<T>()).Where(w => w != null && w.enabled && w.alpha > 0f && w.gameObject.activeInHierarchy).ToArray();
+    }
+
     /// <summary>Prints the screen: state, windows, what takes taps, labels, sprites, and in a
     /// level the vehicle and the run.</summary>
     static void Look()
     {
         GameManager game = GameManager.Instance;
         Console.WriteLine("state: " + game.stateManager.GetCurrentState().GetType().Name);
-        GameObject root = GameObject.FindGameObjectWithTag("UIROOT");
-        if (root != null)
-        {
-            Console.WriteLine("windows: " + string.Join(", ", root.transform.Cast<Transform>().Where(t => t.GetComponent<Window>() != null).Select(t => t.name)));
-        }
+        Console.WriteLine("windows: " + string.Join(", ", Windows()));
         Console.WriteLine("buttons: " + string.Join(", ", Engine.Live().Where(TakesTaps).Select(g => g.name)));
-        Console.WriteLine("labels: " + string.Join(" | ", Engine.Live().Select(g => g.GetComponent<UILabel>())
-            .Where(l => l != null && l.enabled && l.alpha > 0f && l.gameObject.activeInHierarchy && l.text.Length > 0).Select(l => l.text)));
-        Console.WriteLine("sprites: " + string.Join(", ", Engine.Live().Select(g => g.GetComponent<UISprite>())
-            .Where(s => s != null && s.enabled && s.alpha > 0f && s.gameObject.activeInHierarchy).Select(s => s.transform.parent.name + "/" + s.name)));
+        Console.WriteLine("labels: " + string.Join(" | ", Visible<UILabel>().Where(l => l.text.Length > 0).Select(l => l.text)));
+        Console.WriteLine("sprites: " + string.Join(", ", Visible<UISprite>().Select(s => s.transform.parent.name + "/" + s.name)));
         GameObject vehicle = GameObject.FindGameObjectWithTag("VEHICLE");
         if (vehicle != null)
         {

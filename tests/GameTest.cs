@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Program;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -64,19 +65,9 @@ public abstract class GameTest : IDisposable
         Run("press Accelerator", "velocity 0 0 10", "wheels 0 0 0 0", "spin 0 0 6", "wait 2", "spin 0 0 0", "wheels 1 1 1 1", "wait 0.1");
     }
 
-    protected static GameObject Find(string name)
-    {
-        return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-    }
-
-    protected static string[] Windows()
-    {
-        return GameObject.FindGameObjectWithTag("UIROOT").transform.Cast<Transform>().Where(t => t.GetComponent<Window>() != null).Select(t => t.name).ToArray();
-    }
-
     protected static string[] Labels()
     {
-        return Engine.Live().Select(g => g.GetComponent<UILabel>()).Where(l => l != null && l.enabled && l.alpha > 0f && l.gameObject.activeInHierarchy).Select(l => l.text).ToArray();
+        return Visible<UILabel>().Select(l => l.text).ToArray();
     }
 
     protected static PlayerVehicle Vehicle { get { return Find("Vehicle").GetComponent<PlayerVehicle>(); } }

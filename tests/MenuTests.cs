@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Program;
 
 public class MenuTests : GameTest
 {
