@@ -126,7 +126,7 @@ public static class Program
     }
 
     /// <summary>Prints the screen: state, windows, what takes taps, labels, sprites, and in a
-    /// level the vehicle and the run.</summary>
+    /// level the vehicle, the effects and the run.</summary>
     static void Look()
     {
         GameManager game = GameManager.Instance;
@@ -139,8 +139,10 @@ public static class Program
         if (vehicle != null)
         {
             WheelCollider wheel = vehicle.GetComponent<PlayerVehicle>().FrontLeftWheel;
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "vehicle: gear {0}, motor {1:0.0}, brake {2:0.0}, steer {3:0.0}",
-                game.currentGear == 1 ? "reverse" : "forward", wheel.motorTorque, wheel.brakeTorque, wheel.steerAngle));
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "vehicle: gear {0}, motor {1:0.0}, brake {2:0.0}, steer {3:0.0}, steering wheel {4:0}, wheel turned {5:0}",
+                game.currentGear == 1 ? "reverse" : "forward", wheel.motorTorque, wheel.brakeTorque, wheel.steerAngle, game.acumWheelRotation,
+                vehicle.GetComponentInChildren<WheelAlignScript>().RotationValue));
+            Console.WriteLine("effects: " + string.Join(", ", Engine.Live().Where(g => g.GetComponent<ParticleSystem>() != null).GroupBy(g => g.name).Select(g => g.Key + " x" + g.Count())));
             Console.WriteLine("score " + game.score + ", cars crashed " + game.carsCrashed + ", goals passed " + (game.currentGoals + 1) + ", camera view " + game.GetCurrentCameraIndex());
         }
     }

@@ -79,7 +79,7 @@ public static class World
         prefabs.fxPipeSmoke = Effect("FxPipeSmoke");
         prefabs.fxTrail = Effect("FxTrail");
         scoreTextPrefab = Engine.Prefab(Node<UILabel>("ScoreText", null).gameObject);
-        slipPrefab = Engine.Prefab(Node("SlipMark"));
+        slipPrefab = Effect("SlipMark");
 
         prefabs.windowMainMenu = Node<WindowMainMenu>("WindowMainMenu", null).gameObject;
         prefabs.windowVehicleSelection = Node<WindowVehicleSelection>("WindowVehicleSelection", null).gameObject;
