@@ -22,6 +22,8 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        /// <summary>Components that have not had Awake yet.</summary>
+        internal static readonly List<Component> asleep = new List<Component>();
         static int building;
         static float fixedTimeLeft;
 
@@ -56,6 +58,7 @@ namespace UnityEngine
             scenes.Clear();
             coroutines.Clear();
             pendingDestroys.Clear();
+            asleep.Clear();
             Input.held.Clear();
             PlayerPrefs.values = null;
             Time.time = 0f;
@@ -109,15 +112,17 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (GameObject go in Live())
+            foreach (Component c in asleep.ToList())
             {
-                foreach (Component c in go.components.ToList())
+                GameObject go = c.gameObject;
+                if (go.destroyed || c.destroyed)
                 {
-                    if (!c.awoken && !go.destroyed && go.activeInHierarchy)
-                    {
-                        c.awoken = true;
-                        Call(c, "Awake", null);
-                    }
+                    asleep.Remove(c);
+                }
+                else if (!go.asset && go.activeInHierarchy && asleep.Remove(c))
+                {
+                    c.awoken = true;
+                    Call(c, "Awake", null);
                 }
             }
         }

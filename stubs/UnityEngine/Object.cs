@@ -149,12 +149,13 @@ namespace UnityEngine
         {
             c.gameObject = this;
             components.Add(c);
+            Engine.asleep.Add(c);
             return c;
         }
 
         public T GetComponent<T>()
         {
-            return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+            return GetComponents<T>().FirstOrDefault();
         }
 
         public T[] GetComponents<T>()
