@@ -46,13 +46,13 @@ public static class Program
             Console.WriteLine(words[0] + " needs " + needed + " numbers");
             return;
         }
-        if (new[] { "wheels", "rpm", "velocity", "spin", "enter" }.Contains(words[0]) && player == null)
+        if (new[] { "wheels", "rpm", "velocity", "spin", "enter", "hit" }.Contains(words[0]) && player == null)
         {
             Console.WriteLine("no vehicle here");
             return;
         }
         GameObject target = null;
-        if (new[] { "click", "press", "release", "drag", "enter" }.Contains(words[0]))
+        if (new[] { "click", "press", "release", "drag", "enter", "hit" }.Contains(words[0]))
         {
             target = words.Length > 1 ? Find(words[1]) : null;
             if (target == null)
@@ -91,6 +91,14 @@ public static class Program
             case "velocity": player.rigidbody.velocity = new Vector3(numbers[0], numbers[1], numbers[2]); break;
             case "spin": player.rigidbody.angularVelocity = new Vector3(numbers[0], numbers[1], numbers[2]); break;
             case "enter": target.SendMessage("OnTriggerEnter", player.collider); break;
+            case "hit":
+                // Both get the collision, a frame runs, and they part.
+                player.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = target });
+                target.SendMessage("OnCollisionEnter", new Collision { gameObject = player.gameObject });
+                Engine.Frame(FrameTime);
+                player.gameObject.SendMessage("OnCollisionExit", new Collision { gameObject = target });
+                target.SendMessage("OnCollisionExit", new Collision { gameObject = player.gameObject });
+                break;
             default: Console.WriteLine("unknown command: " + words[0]); return;
         }
         // A tap, a hold or a key reaches the game in a frame of its own, as no player acts faster.

@@ -262,6 +262,10 @@ public static class World
         vehicle.cameraTargetReverse.localRotation = Quaternion.Euler(0f, 180f, 0f);
 
         Node<GoalArea>("Goal1", null, new Vector3(0f, 0f, 100f)).scoreRequired = 100;
-        Node<GoalArea>("Goal2", null, new Vector3(0f, 0f, 200f));
+        Node<GoalArea>("Goal2", null, new Vector3(0f, 0f, 200f)).carCrashesRequired = 2;
+        for (int i = 1; i <= 3; i++)
+        {
+            Node<CrashCar>("Car" + i, null, new Vector3(3f, 0f, 120f + 20f * i));
+        }
     }
 }

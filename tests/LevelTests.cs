@@ -9,7 +9,7 @@ public class LevelTests : GameTest
     void Win()
     {
         Roll();
-        Run("wait 3", "enter Goal1", "enter Goal2", "wait 0.1");
+        Run("wait 3", "enter Goal1", "hit Car1", "hit Car2", "enter Goal2", "wait 0.1");
     }
 
     [Fact]
@@ -40,7 +40,13 @@ public class LevelTests : GameTest
     public void PassingEveryGoalWinsAndUnlocksTheNextLevel()
     {
         PlayLevel1();
-        Win();
+        Roll();
+        Run("wait 3", "enter Goal1", "wait 0.1");
+        Assert.Contains("0/2", Labels());
+        Run("hit Car1", "hit Car2");
+        Assert.Contains("2/2", Labels());
+        Assert.Contains(Engine.Live(), g => g.name == "FxCrash");
+        Run("enter Goal2", "wait 0.1");
         Assert.True(InState(s => s.victory));
         Assert.Equal(new[] { "WindowVictory(Clone)" }, Windows());
         Assert.Equal(2, PlayerInfo.currentUnlockedLevel);
@@ -64,9 +70,9 @@ public class LevelTests : GameTest
         Run("velocity 0 0 0", "wait 3");
         Assert.Equal(goal, Vehicle.transform.position);
 
-        Run("enter Goal2");
-        Assert.Equal(0, Game.currentGoals);
-        Assert.True(InState(s => s.victory));
+        Run("hit Car1", "hit Car1", "enter Goal2");
+        Assert.Equal(1, Game.carsCrashed);
+        Assert.True(InState(s => s.defeat));
 
         PlayLevel(2, 2);
         Run("enter Goal1", "wait 0.1");

@@ -1,7 +1,7 @@
 // Stand-in for the engine's physics (UnityEngine). Plain: the components hold values. What a
 // physics engine would compute (wheel rpm, which wheels touch the ground, the body's velocity and
 // spin) is set by the host; a non-kinematic Rigidbody moves its transform by its velocity and
-// angular velocity each fixed step; Raycast and Linecast find nothing.
+// angular velocity each fixed step; Raycast and Linecast find nothing; collisions are sent by the host.
 namespace UnityEngine
 {
     public enum ForceMode
@@ -45,6 +45,12 @@ namespace UnityEngine
 
     public class Collider : Behaviour
     {
+    }
+
+    /// <summary>What a collision message carries: the other object.</summary>
+    public class Collision
+    {
+        public GameObject gameObject;
     }
 
     public struct WheelFrictionCurve
