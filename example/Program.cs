@@ -133,8 +133,8 @@ public static class Program
         return Engine.Live().Select(g => g.GetComponent<T>()).Where(w => w != null && w.enabled && w.alpha > 0f && w.gameObject.activeInHierarchy).ToArray();
     }
 
-    /// <summary>Prints the screen: state, windows, what takes taps, labels, sprites, and in a
-    /// level the vehicle, the effects and the run.</summary>
+    /// <summary>Prints the screen: state, windows, what takes taps, labels, sprites, images, the
+    /// show vehicle, and in a level the vehicle, the effects and the run.</summary>
     static void Look()
     {
         GameManager game = GameManager.Instance;
@@ -143,6 +143,12 @@ public static class Program
         Console.WriteLine("buttons: " + string.Join(", ", Engine.Live().Where(TakesTaps).Select(g => g.name)));
         Console.WriteLine("labels: " + string.Join(" | ", Visible<UILabel>().Where(l => l.text.Length > 0).Select(l => l.text)));
         Console.WriteLine("sprites: " + string.Join(", ", Visible<UISprite>().Select(s => s.transform.parent.name + "/" + s.name)));
+        Console.WriteLine("images: " + string.Join(", ", Visible<UITexture>().Select(t => t.name + "/" + (t.mainTexture == null ? "none" : t.mainTexture.name))));
+        GameObject show = GameObject.FindGameObjectWithTag("ROTATING");
+        if (show != null)
+        {
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "show vehicle: colour {0}, turned {1:0}", show.GetComponent<RotatingTractor>().chassis.material.color, show.transform.eulerAngles.y));
+        }
         GameObject vehicle = GameObject.FindGameObjectWithTag("VEHICLE");
         if (vehicle != null)
         {
@@ -151,7 +157,7 @@ public static class Program
                 game.currentGear == 1 ? "reverse" : "forward", wheel.motorTorque, wheel.brakeTorque, wheel.steerAngle, game.acumWheelRotation,
                 vehicle.GetComponentInChildren<WheelAlignScript>().RotationValue));
             Console.WriteLine("effects: " + string.Join(", ", Engine.Live().Where(g => g.GetComponent<ParticleSystem>() != null).GroupBy(g => g.name).Select(g => g.Key + " x" + g.Count())));
-            Console.WriteLine("score " + game.score + ", cars crashed " + game.carsCrashed + ", goals passed " + (game.currentGoals + 1) + ", camera view " + game.GetCurrentCameraIndex());
+            Console.WriteLine("score " + game.score + ", cars crashed " + game.carsCrashed + ", goals passed " + (game.currentGoals + (game.stateManager.GetCurrentState() == game.gameStates.victory ? 2 : 1)) + ", camera view " + game.GetCurrentCameraIndex());
         }
     }
 }

@@ -24,7 +24,7 @@ public static class World
             Environment.SetEnvironmentVariable("WWW_ROOT", Path.Combine(AppContext.BaseDirectory, "promo"));
         }
         Engine.RegisterScene("Main", BuildMain);
-        Engine.RegisterScene("Loading", () => Node("Loading", null, "LOADING"));
+        Engine.RegisterScene("Loading", () => Node("UI Root", Node("Loading", null, "LOADING"), "UIROOT"));
         Engine.RegisterScene("MapContain", () => { });
         Engine.RegisterScene("MainMenu", BuildMainMenu);
         for (int i = 1; i <= LevelCount; i++)
@@ -125,7 +125,6 @@ public static class World
         back.backWindow = prefabs.windowMainMenu;
 
         Node<ButtonNextLevel>("ButtonNextLevel", prefabs.windowVictory);
-        Node<ButtonRetry>("ButtonRetry", prefabs.windowVictory);
         Node<ButtonBackToMenu>("ButtonBackToMenu", prefabs.windowVictory);
         Node<ButtonRetry>("ButtonRetry", prefabs.windowFailure);
         Node<ButtonBackToMenu>("ButtonBackToMenu", prefabs.windowFailure);
@@ -170,6 +169,49 @@ public static class World
 
     static void BuildLevel()
     {
+        GameObject cameraObject = Node("Main Camera", null, "MainCamera");
+        cameraObject.AddComponent<Camera>();
+        cameraObject.AddComponent<SmoothFollow>().offset = new Vector3(0f, 3f, 6f);
+
+        // The vehicle comes before the goals, as its Start clears the list that theirs fill, and
+        // before the HUD, as ButtonSwitchCamera's Start restores the saved view over its chase target.
+        GameObject body = Node("Vehicle", null, "VEHICLE");
+        body.AddComponent<Rigidbody>();
+        body.AddComponent<Collider>();
+        PlayerVehicle player = body.AddComponent<PlayerVehicle>();
+        Vehicle vehicle = body.AddComponent<Vehicle>();
+        body.AddComponent<DontGoThroughThings>();
+        player.GearRatio = new[] { 4.3f, 2.7f, 1.9f, 1.4f, 1.1f };
+        player.centerOfMass = Node("CenterOfMass", body).transform;
+        player.centerOfMass.localPosition = new Vector3(0f, -0.3f, 0f);
+        string[] wheelNames = { "FrontLeft", "FrontRight", "BackLeft", "BackRight" };
+        WheelCollider[] wheels = new WheelCollider[4];
+        player.wheelTransforms = new Transform[4];
+        for (int i = 0; i < 4; i++)
+        {
+            Vector3 place = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0f, i < 2 ? 1.2f : -1.2f);
+            wheels[i] = Node<WheelCollider>(wheelNames[i] + "Wheel", body, place);
+            wheels[i].isGrounded = true;
+            WheelAlignScript align = Node<WheelAlignScript>(wheelNames[i] + "Mesh", Node(wheelNames[i] + "Pivot", body), place);
+            align.CorrespondingCollider = wheels[i];
+            align.SlipPrefab = slipPrefab;
+            player.wheelTransforms[i] = align.transform;
+        }
+        player.FrontLeftWheel = wheels[0];
+        player.FrontRightWheel = wheels[1];
+        player.BackLeftWheel = wheels[2];
+        player.BackRightWheel = wheels[3];
+        player.leftTrail = Node<TrailRenderer>("LeftTrail", body, new Vector3(-0.8f, 0f, -1.2f));
+        player.rightTrail = Node<TrailRenderer>("RightTrail", body, new Vector3(0.8f, 0f, -1.2f));
+        player.trailHolderLeft = Node("TrailHolderLeft", body);
+        player.trailHolderRight = Node("TrailHolderRight", body);
+        vehicle.cameraTransform1 = Place("ChaseMount", body, new Vector3(0f, 3f, -6f));
+        vehicle.cameraTransform2 = Place("DriverMount", body, new Vector3(0f, 1.5f, 0.3f));
+        vehicle.cameraTransform3 = Place("HoodMount", body, new Vector3(0f, 1.2f, 1.5f));
+        vehicle.cameraTarget = Place("CameraTarget", body, new Vector3(0f, 1f, 0f));
+        vehicle.cameraTargetReverse = Place("CameraTargetReverse", body, new Vector3(0f, 1f, 0f));
+        vehicle.cameraTargetReverse.localRotation = Quaternion.Euler(0f, 180f, 0f);
+
         GameObject root = Node("UI Root", null, "UIROOT");
 
         Node<Timer>("Timer", root).gameObject.AddComponent<UILabel>();
@@ -218,48 +260,6 @@ public static class World
         Node<ShiftForward>("ShiftForward", root);
         Node<ShiftReverse>("ShiftReverse", root);
         Node<ButtonSwitchCamera>("ButtonSwitchCamera", root);
-
-        GameObject cameraObject = Node("Main Camera", null, "MainCamera");
-        cameraObject.AddComponent<Camera>();
-        cameraObject.AddComponent<SmoothFollow>().offset = new Vector3(0f, 3f, 6f);
-
-        // The vehicle comes before the goals: its Start clears the list that theirs fill.
-        GameObject body = Node("Vehicle", null, "VEHICLE");
-        body.AddComponent<Rigidbody>();
-        body.AddComponent<Collider>();
-        PlayerVehicle player = body.AddComponent<PlayerVehicle>();
-        Vehicle vehicle = body.AddComponent<Vehicle>();
-        body.AddComponent<DontGoThroughThings>();
-        player.GearRatio = new[] { 4.3f, 2.7f, 1.9f, 1.4f, 1.1f };
-        player.centerOfMass = Node("CenterOfMass", body).transform;
-        player.centerOfMass.localPosition = new Vector3(0f, -0.3f, 0f);
-        string[] wheelNames = { "FrontLeft", "FrontRight", "BackLeft", "BackRight" };
-        WheelCollider[] wheels = new WheelCollider[4];
-        player.wheelTransforms = new Transform[4];
-        for (int i = 0; i < 4; i++)
-        {
-            Vector3 place = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0f, i < 2 ? 1.2f : -1.2f);
-            wheels[i] = Node<WheelCollider>(wheelNames[i] + "Wheel", body, place);
-            wheels[i].isGrounded = true;
-            WheelAlignScript align = Node<WheelAlignScript>(wheelNames[i] + "Mesh", Node(wheelNames[i] + "Pivot", body), place);
-            align.CorrespondingCollider = wheels[i];
-            align.SlipPrefab = slipPrefab;
-            player.wheelTransforms[i] = align.transform;
-        }
-        player.FrontLeftWheel = wheels[0];
-        player.FrontRightWheel = wheels[1];
-        player.BackLeftWheel = wheels[2];
-        player.BackRightWheel = wheels[3];
-        player.leftTrail = Node<TrailRenderer>("LeftTrail", body, new Vector3(-0.8f, 0f, -1.2f));
-        player.rightTrail = Node<TrailRenderer>("RightTrail", body, new Vector3(0.8f, 0f, -1.2f));
-        player.trailHolderLeft = Node("TrailHolderLeft", body);
-        player.trailHolderRight = Node("TrailHolderRight", body);
-        vehicle.cameraTransform1 = Place("ChaseMount", body, new Vector3(0f, 3f, -6f));
-        vehicle.cameraTransform2 = Place("DriverMount", body, new Vector3(0f, 1.5f, 0.3f));
-        vehicle.cameraTransform3 = Place("HoodMount", body, new Vector3(0f, 1.2f, 1.5f));
-        vehicle.cameraTarget = Place("CameraTarget", body, new Vector3(0f, 1f, 0f));
-        vehicle.cameraTargetReverse = Place("CameraTargetReverse", body, new Vector3(0f, 1f, 0f));
-        vehicle.cameraTargetReverse.localRotation = Quaternion.Euler(0f, 180f, 0f);
 
         Node<GoalArea>("Goal1", null, new Vector3(0f, 0f, 100f)).scoreRequired = 100;
         Node<GoalArea>("Goal2", null, new Vector3(0f, 0f, 200f)).carCrashesRequired = 2;

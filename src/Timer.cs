@@ -17,7 +17,7 @@ public class Timer : MonoBehaviour {
 		
 		// 125.4 s shows as "TIME 02:05".
 		string minutes = Mathf.Floor(Singleton<GameManager>.Instance.GetCurrentTime() / 60).ToString("00");
-		string seconds = ( Singleton<GameManager>.Instance.GetCurrentTime() % 60).ToString("00");
+		string seconds = Mathf.Floor( Singleton<GameManager>.Instance.GetCurrentTime() % 60).ToString("00");
 		
 		myLabel.text ="TIME "+minutes+":"+seconds;
 	}

@@ -7,7 +7,11 @@ public class BackKeyTests : GameTest
     [Fact]
     public void EscapePausesWithThePreCloseWindowAndASecondEscapeResumes()
     {
-        PlayLevel1();
+        Launch("wait 4", "click ButtonStart", "click ButtonAccept", "wait 1", "key escape", "keyup escape");
+        Assert.Equal(new[] { "WindowPreClose(Clone)" }, Windows());
+        Run("key escape", "keyup escape", "wait 4");
+        Assert.True(InState(s => s.actionPhase));
+
         Run("key escape", "keyup escape");
         Assert.Equal(new[] { "WindowPreClose(Clone)" }, Windows());
         Assert.Equal(0f, Time.timeScale);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -138,7 +139,6 @@ public class DrivingTests : GameTest
     {
         PlayLevel1();
         Run("wait 1");
-        Assert.Contains(Labels(), l => l.StartsWith("TIME 00:0"));
         UILabel score = Find("ScoreShow").GetComponent<UILabel>();
         Assert.Equal("SCORE: 0 / 100", score.text);
         Assert.Equal(Color.red, score.color);
@@ -157,6 +157,8 @@ public class DrivingTests : GameTest
         Run("wait 3");
         Assert.Equal(Color.green, score.color);
         Assert.Equal(0f, Find("ScoreArrow").GetComponent<UISprite>().alpha);
+        Run("wait " + (59.6f - Game.GetCurrentTime()).ToString(CultureInfo.InvariantCulture));
+        Assert.Contains("TIME 00:59", Labels());
     }
 
     [Fact]
@@ -170,6 +172,10 @@ public class DrivingTests : GameTest
         Assert.Equal(Find("DriverMount").transform.position, follow.transform.position);
         Run("click ButtonSwitchCamera");
         Assert.Equal(2, Game.GetCurrentCameraIndex());
+        Run("enter Goal1", "click ButtonRetry", "wait 4");
+        follow = Camera.main.GetComponent<SmoothFollow>();
+        Assert.Null(follow.target);
+        Assert.Equal(Find("HoodMount").transform.position, follow.transform.position);
         Run("click ButtonSwitchCamera");
         Assert.Equal(0, Game.GetCurrentCameraIndex());
         Assert.Equal("CameraTarget", follow.target.name);

@@ -49,6 +49,7 @@ public class LevelTests : GameTest
         Run("enter Goal2", "wait 0.1");
         Assert.True(InState(s => s.victory));
         Assert.Equal(new[] { "WindowVictory(Clone)" }, Windows());
+        Assert.Null(Find("ButtonRetry"));
         Assert.Equal(2, PlayerInfo.currentUnlockedLevel);
         Assert.Contains("currentUnlockedLevel=2", File.ReadAllText(prefs));
         Assert.Contains(Engine.Live(), g => g.name == "FxGoal");
