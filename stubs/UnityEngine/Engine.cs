@@ -331,15 +331,10 @@ namespace UnityEngine
             map[source] = copy;
             map[source.transform] = copy.transform;
             Transform t = copy.transform;
+            t.parent = parent;
             t.localPosition = source.transform.localPosition;
             t.localRotation = source.transform.localRotation;
             t.localScale = source.transform.localScale;
-            if (parent != null)
-            {
-                t.parent = parent;
-                t.localPosition = source.transform.localPosition;
-                t.localRotation = source.transform.localRotation;
-            }
             foreach (Component c in source.components.Skip(1))
             {
                 map[c] = copy.Attach((Component)Activator.CreateInstance(c.GetType(), true));
