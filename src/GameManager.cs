@@ -369,6 +369,12 @@ public class GameManager : Singleton<GameManager>
         yield return wwwJSON;
 
         var rootNode = JSON.Parse(wwwJSON.text);
+        // An empty or failed response gives no root node, and no banner is filled.
+        if (rootNode == null)
+        {
+            wwwJSON.Dispose();
+            yield break;
+        }
 
         // Each slot is expected to provide slotid, adurl and imgurl.
         foreach (JSONNode node in rootNode["slots"].AsArray)
@@ -416,6 +422,12 @@ public class GameManager : Singleton<GameManager>
         var wwwJSON = new WWW(url);
         yield return wwwJSON;
         var rootNode = JSON.Parse(wwwJSON.text);
+        // An empty or failed response gives no root node, and no banner is filled.
+        if (rootNode == null)
+        {
+            wwwJSON.Dispose();
+            yield break;
+        }
 
         // The int overload of Random.Range excludes its maximum, so randomVal is 1 to 4.
         int randomVal = Mathf.RoundToInt(Random.Range(1, 5));

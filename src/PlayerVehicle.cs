@@ -663,8 +663,8 @@ public class PlayerVehicle : MonoBehaviour
             FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag2);
 
 
-            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag1 * 0.5f;
-            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag2 * 0.5f;
+            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag3 * 0.5f;
+            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * change * groundFlag4 * 0.5f;
         }
         else // Reverse
         {
@@ -672,8 +672,8 @@ public class PlayerVehicle : MonoBehaviour
             FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * steer * groundFlag2) * 0.5f;
 
 
-            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * groundFlag1 * 0.5f;
-            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * groundFlag2 * 0.5f;
+            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * groundFlag3 * 0.5f;
+            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * steer * groundFlag4 * 0.5f;
         }
 
         // Move center of mass to manipulate inertia/balancing
@@ -718,7 +718,7 @@ public class PlayerVehicle : MonoBehaviour
 
         // Visible wheel steering
         wheelTransforms[0].parent.rotation = transform.rotation * Quaternion.AngleAxis(FrontLeftWheel.steerAngle, transform.up);
-        wheelTransforms[1].parent.rotation = transform.rotation * Quaternion.AngleAxis(FrontLeftWheel.steerAngle, transform.up);
+        wheelTransforms[1].parent.rotation = transform.rotation * Quaternion.AngleAxis(FrontRightWheel.steerAngle, transform.up);
         wheelTransforms[2].parent.rotation = transform.rotation * Quaternion.AngleAxis(Mathf.Clamp(BackLeftWheel.steerAngle, -120, 120), transform.up);
         wheelTransforms[3].parent.rotation = transform.rotation * Quaternion.AngleAxis(Mathf.Clamp(BackRightWheel.steerAngle, -120, 120), transform.up);
 
@@ -802,7 +802,7 @@ public class PlayerVehicle : MonoBehaviour
 
                 if (FrontLeftWheel.rpm < 0.0f)
                 {
-                    sidewaysFriction.stiffness = Mathf.Lerp(initialSidewaysFriction.stiffness, STEER_ADJUSTMENT_FACTOR, ((FrontLeftWheel.rpm / 600.0f) * Mathf.Clamp01(Mathf.Abs(FrontLeftWheel.steerAngle / 4.0f))));
+                    sidewaysFriction.stiffness = Mathf.Lerp(initialSidewaysFriction.stiffness, STEER_ADJUSTMENT_FACTOR, ((Mathf.Abs(FrontLeftWheel.rpm) / 600.0f) * Mathf.Clamp01(Mathf.Abs(FrontLeftWheel.steerAngle / 4.0f))));
                     FrontLeftWheel.sidewaysFriction = FrontRightWheel.sidewaysFriction = BackLeftWheel.sidewaysFriction = BackRightWheel.sidewaysFriction = sidewaysFriction;
 
                    

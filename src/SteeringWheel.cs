@@ -58,7 +58,7 @@ public class SteeringWheel : MonoBehaviour {
 		if(!isPressed){
 			lerpToZero = true;
 		}
-		isPressed = !isPressed;
+		this.isPressed = isPressed;
 	}
 	
 	/**
@@ -73,7 +73,7 @@ public class SteeringWheel : MonoBehaviour {
 				timeToLerp += Time.deltaTime/TOTAL_LERP_TIME;
 				
 				float angle = (float)transform.localRotation.eulerAngles.z;
-				if(lerpStartAcum>0){
+				if(lerpStartAcum<0){
 					angle = Mathf.Lerp(lerpStartAngle,MAX_ACUM_ANGLE,timeToLerp);
 				}else{
 					angle = Mathf.Lerp(lerpStartAngle,0.0f,timeToLerp);	

@@ -8,9 +8,17 @@ namespace SimpleJSON
 {
     public static class JSON
     {
+        /// <summary>Text that holds no JSON, such as an empty or failed response, gives no root node.</summary>
         public static JSONNode Parse(string text)
         {
-            return new JSONNode(JsonDocument.Parse(text).RootElement);
+            try
+            {
+                return new JSONNode(JsonDocument.Parse(text).RootElement);
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
         }
     }
 

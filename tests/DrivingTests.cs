@@ -68,11 +68,16 @@ public class DrivingTests : GameTest
         Run("drag SteeringWheel 200 0", "wait 0.1");
         Assert.Equal(50f, Game.acumWheelRotation);
         Assert.True(Vehicle.FrontLeftWheel.steerAngle < -1f);
-        Run("release SteeringWheel", "wait 1");
+        // Halfway back the wheel shows the angle it steers by, turning the short way in either direction.
+        Run("release SteeringWheel", "wait 0.25");
+        Assert.Equal(Game.acumWheelRotation, Find("SteeringWheel").transform.localEulerAngles.z, 1);
+        Run("wait 0.75");
         Assert.Equal(0f, Game.acumWheelRotation);
         Assert.Equal(0f, Vehicle.FrontLeftWheel.steerAngle, 3);
         Run("wait 5", "drag SteeringWheel 10 0", "wait 1");
         Assert.DoesNotContain("Drag the wheel to steer", Labels());
+        Run("drag SteeringWheel -200 0", "release SteeringWheel", "wait 0.25");
+        Assert.Equal(360f + Game.acumWheelRotation, Find("SteeringWheel").transform.localEulerAngles.z, 1);
     }
 
     [Fact]
