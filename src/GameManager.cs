@@ -430,7 +430,7 @@ public class GameManager : Singleton<GameManager>
         }
 
         // The int overload of Random.Range excludes its maximum, so randomVal is 1 to 4.
-        int randomVal = Mathf.RoundToInt(Random.Range(1, 5));
+        int randomVal = Random.Range(1, 5);
 
         foreach (JSONNode node in rootNode["slots"].AsArray)
         {

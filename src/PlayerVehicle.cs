@@ -194,12 +194,12 @@ public class PlayerVehicle : MonoBehaviour
                 if (groundFlag > lastGroundFlag)
                 {
                     WheelFrictionCurve side = FrontLeftWheel.sidewaysFriction;
-                    float frictionFactor = (1.2f - Mathf.Clamp01((float) lastGroundFlag / 4.0f)) * (1.0f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)/2.0f));
+                    float frictionFactor = (1.2f - Mathf.Clamp01(lastGroundFlag / 4.0f)) * (1.0f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)/2.0f));
                     side.stiffness = Mathf.Lerp(initialSidewaysFriction.stiffness, 0.0f, frictionFactor);
                     FrontLeftWheel.sidewaysFriction = FrontRightWheel.sidewaysFriction = BackLeftWheel.sidewaysFriction = BackRightWheel.sidewaysFriction = side;
 
                     WheelFrictionCurve forw = FrontLeftWheel.forwardFriction;
-                    frictionFactor = (1.0f - Mathf.Clamp01((float) lastGroundFlag / 4.0f)) * (1.0f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)/2.0f));
+                    frictionFactor = (1.0f - Mathf.Clamp01(lastGroundFlag / 4.0f)) * (1.0f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)/2.0f));
                     forw.stiffness = Mathf.Lerp(initialForwardFriction.stiffness, 0.0f, frictionFactor);
                     FrontLeftWheel.forwardFriction = FrontRightWheel.forwardFriction = BackLeftWheel.forwardFriction = BackRightWheel.forwardFriction = forw;
                 }
@@ -293,7 +293,7 @@ public class PlayerVehicle : MonoBehaviour
                     {
                         addTxt = "ROLL X" + Mathf.Abs(rotationCountZ) + " (" + scoreAdd + "p)";
                     }
-                    scoreTexts.Add(addTxt, (int) scoreAdd);
+                    scoreTexts.Add(addTxt, scoreAdd);
                 }
                 if (Mathf.Abs(rotationCountY) > 0.0f)
                 {

@@ -110,8 +110,8 @@ public class SmoothFollow : MonoBehaviour {
 
                 // Time.deltaTime is the fixed step inside FixedUpdate. With a 0.02 s step the
                 // camera closes 30% of the remaining gap each step.
-                transform.position = Vector3.Lerp(transform.position, targetPosition + (Vector3)target.up * correctionOffsetY 
-                                           + (Vector3)target.forward * correctionOffsetZ, Time.deltaTime * 15.0f);
+                transform.position = Vector3.Lerp(transform.position, targetPosition + target.up * correctionOffsetY 
+                                           + target.forward * correctionOffsetZ, Time.deltaTime * 15.0f);
 
 				// Smoothly LookAt the target
 				transform.rotation = Quaternion.LookRotation( lookVector + target.position - transform.position, upLerp);

@@ -72,7 +72,7 @@ public class SteeringWheel : MonoBehaviour {
 				// timeToLerp goes from 0 to 1 over TOTAL_LERP_TIME, i.e. 0.5 s.
 				timeToLerp += Time.deltaTime/TOTAL_LERP_TIME;
 				
-				float angle = (float)transform.localRotation.eulerAngles.z;
+				float angle = transform.localRotation.eulerAngles.z;
 				if(lerpStartAcum<0){
 					angle = Mathf.Lerp(lerpStartAngle,MAX_ACUM_ANGLE,timeToLerp);
 				}else{
