@@ -322,9 +322,6 @@ public class PlayerVehicle : MonoBehaviour
 
                 startSoundPlayed = true;
             }
-
-            RuntimePlatform platform = Application.platform;
-            
         }
         else
         {
@@ -563,16 +560,9 @@ public class PlayerVehicle : MonoBehaviour
         // Do wheelie stuff
         if (GameManager.Instance.wheelie && groundFlag >= 2)
         {
-            float wheelieBackWheelForce = 3.0f;
-            float wheelieForwardForce = 1.0f;
-            float wfv = wheelieBackWheelForce * (wheelieForwardForce - Mathf.Clamp01(rigidbody.velocity.magnitude / 220.0f));
-
             rigidbody.AddForceAtPosition(FrontLeftWheel.transform.up * 0.2f, FrontLeftWheel.transform.position, ForceMode.VelocityChange);
             rigidbody.AddForceAtPosition(FrontRightWheel.transform.up * 0.2f, FrontRightWheel.transform.position, ForceMode.VelocityChange);
 
-            Vector3 tp = transform.forward;
-            tp.y = 0.0f;
-            tp = Vector3.Normalize(tp);
             BackLeftWheel.motorTorque = EngineTorque / 2.0f;
             BackRightWheel.motorTorque = EngineTorque / 2.0f;
            

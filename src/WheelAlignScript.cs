@@ -10,8 +10,6 @@ public class WheelAlignScript : MonoBehaviour
 	
 	void Update()
 	{
-		RaycastHit lCurrentTerrainType = new RaycastHit();
-		
 		transform.rotation = CorrespondingCollider.transform.rotation * Quaternion.Euler(RotationValue, 0, 0);
 	
 		// rpm times 6 gives degrees per second (360 / 60). The 0.25 scales the visual spin down

@@ -67,15 +67,8 @@ namespace UnityEngine
         public bool isDone { get { return Engine.frameCount >= doneFrame; } }
     }
 
-    public enum RuntimePlatform
-    {
-        Android
-    }
-
     public static class Application
     {
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-
         /// <summary>Destroys every object not kept by DontDestroyOnLoad, then builds the scene.</summary>
         public static void LoadLevel(string name)
         {
