@@ -55,7 +55,7 @@ public class PlayerVehicle : MonoBehaviour
     private int soundGear;                                                      // Stores which gear sound is currently playing
 
     private float brakePower = 0.0f;                                            // Brake power float. Used to kill the motors while increasing the actual brake torque
-    private bool bakePressed;                                                   // Checks if the brake is being pressed
+    private bool brakePressed;                                                  // Checks if the brake is being pressed
 
     // Air stuff
     private float lastAirTimer;
@@ -331,7 +331,7 @@ public class PlayerVehicle : MonoBehaviour
             }
         }
 
-        if (bakePressed)
+        if (brakePressed)
         {
             Brake();
         }
@@ -382,7 +382,7 @@ public class PlayerVehicle : MonoBehaviour
         SoundManager.Instance.StopLoopedSound();
         playingSound = false;
 
-        bakePressed = true;                                                    // Set brake pressed to true
+        brakePressed = true;                                                   // Set brake pressed to true
     }
 
     // Called every frame while brake is pressed. 
@@ -473,7 +473,7 @@ public class PlayerVehicle : MonoBehaviour
         BackRightWheel.brakeTorque = DEFAULT_BRAKE_TORQUE;
 
         brakePower = 0.0f;
-        bakePressed = false;
+        brakePressed = false;
     }
 
     // Returns the engine rpm
@@ -931,7 +931,7 @@ public class PlayerVehicle : MonoBehaviour
         groundFlag += FrontLeftWheel.isGrounded ? 1 : 0;
         groundFlag += FrontRightWheel.isGrounded ? 1 : 0;
 
-        int b = groundFlag;
+        int frontWheelsGrounded = groundFlag;
 
         wheelieFlag = 0;
 
@@ -951,7 +951,7 @@ public class PlayerVehicle : MonoBehaviour
             airTimer = 0.0f;
         }
 
-        if (b == 0 && wheelieFlag == 2)
+        if (frontWheelsGrounded == 0 && wheelieFlag == 2)
         {
             if (rigidbody.velocity.magnitude > 3.0f) // Start Wheelietime
             {
